@@ -27,7 +27,7 @@ namespace PelriTo
             BeforeInstall += new InstallEventHandler(this.CustomInstaller_BeforeInstall);
             // Hooked to Committed rather than AfterInstall, so the client starts only once the
             // install can no longer roll back.
-            Committed += new InstallEventHandler(this.CustomInstaller_AfterInstall);
+            Committed += new InstallEventHandler(this.CustomInstaller_Committed);
             BeforeUninstall += new InstallEventHandler(this.CustomInstaller_BeforeUninstall);
         }
 
@@ -59,7 +59,7 @@ namespace PelriTo
             closeNormeroProcesses();
         }
 
-        private void CustomInstaller_AfterInstall(object sender, InstallEventArgs e)
+        private void CustomInstaller_Committed(object sender, InstallEventArgs e)
         {
             try
             {
